@@ -14,7 +14,7 @@ using Microsoft.Web.WebView2.Core;
 internal class WebForm : Form
 {
 	const string Host = "https://games.pelmerel.local/";
-	const string SiteGames = "https://games-site.example/games/online/";
+	internal const string SiteGames = "https://games-site.example/games/online/";
 	bool ready;
 
 	readonly Microsoft.Web.WebView2.WinForms.WebView2 web = new Microsoft.Web.WebView2.WinForms.WebView2 { Dock = DockStyle.Fill };
