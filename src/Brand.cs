@@ -42,7 +42,7 @@ internal static class Brand
     public static string HtmlStart(string title, string css)
     {
         // The page box is A4. Its body area is 186 x 257 mm, which the print builders fill.
-        return "<!DOCTYPE html><html dir='rtl' lang='he'><head><meta charset='utf-8'><title>" + Esc(title) + "</title><style>" +
+        return "<!DOCTYPE html><html dir='rtl' lang='he'><head><meta charset='utf-8'><title>" + WordSearchPrint.Esc(title) + "</title><style>" +
             "@page{size:A4;margin:0}*{box-sizing:border-box}" +
             "html,body{margin:0;padding:0;font-family:'Segoe UI',Arial,sans-serif;color:#17263F;-webkit-print-color-adjust:exact;print-color-adjust:exact}" +
             ".page{width:210mm;height:297mm;padding:8mm 12mm;overflow:hidden;page-break-after:always;break-after:page}" +
@@ -58,13 +58,11 @@ internal static class Brand
     public static string PageStart(string title, string sub)
     {
         string img = Logo != null ? "<img src='data:image/png;base64," + Convert.ToBase64String(logoBytes) + "' alt=''>" : "";
-        return "<div class='page'><div class='head'>" + img + "<div><div class='t'>" + Esc(title) + "</div><div class='s'>" + Esc(sub) +
+        return "<div class='page'><div class='head'>" + img + "<div><div class='t'>" + WordSearchPrint.Esc(title) + "</div><div class='s'>" + WordSearchPrint.Esc(sub) +
             "</div></div><div class='site'>" + new Uri(WebForm.SiteGames).Host + "</div></div><div class='body'>";
     }
 
     public static string HtmlEnd() { return "</body></html>"; }
-
-    static string Esc(string t) { return t.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("'", "&#39;"); }
 
     static bool Mono { get { return Type.GetType("Mono.Runtime") != null; } }
 

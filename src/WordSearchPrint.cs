@@ -212,7 +212,7 @@ internal static class WordSearchPrint
         return sb.Append("</svg>").ToString();
     }
 
-    private static string Esc(string t)
+    internal static string Esc(string t)
     {
         // & must be replaced first, or the & of the entities added after it would be escaped
         // again. Quotes are escaped because the markup uses single-quoted attributes.
