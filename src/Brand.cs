@@ -111,7 +111,7 @@ internal static class Brand
         string page = Path.ChangeExtension(file, ".html");
         File.WriteAllText(page, doc, new UTF8Encoding(true));
         Ui.Open(page);
-        return "לא נמצא Edge או Chrome, ולכן נשמר הדף " + Path.GetFileName(page) + ". הוא נפתח בדפדפן: מדפיסים ממנו (Ctrl+P).";
+        return "לא נוצר PDF (אין Edge או Chrome), ולכן נשמר הדף " + Path.GetFileName(page) + ". הוא נפתח בדפדפן: מדפיסים ממנו (Ctrl+P).";
     }
 
     /// <summary>Edge or Chrome in their usual Windows places, or chromium on PATH under Mono.</summary>
