@@ -11,10 +11,10 @@ public class StartTests
         {
             form.Show();
             Assert.Equal("שחור ופתור · להדפיס משחקים", H.Get<Label>(form, "title").Text);
-            Assert.True(Assert.IsType<NonoPrintPage>(H.Get<Page>(form, "current")).Visible);
+            var print = Assert.IsType<NonoPrintPage>(H.Get<Page>(form, "current"));
+            Assert.True(print.Visible);
 
             // A side-bar entry opens its page and hides the one before.
-            var print = H.Get<Page>(form, "current");
             H.Get<Dictionary<string, Button>>(form, "entries")["words"].PerformClick();
             Assert.Equal("תפזורת · ליצור ולהדפיס", H.Get<Label>(form, "title").Text);
             Assert.True(Assert.IsType<WordSearchPage>(H.Get<Page>(form, "current")).Visible);
