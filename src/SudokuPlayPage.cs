@@ -62,9 +62,9 @@ class SudokuPlayPage : Page
         side.Btn("רמז — משבצת אחת נכונה", Hint, false, "F3");
         side.Btn("בדוק אותי — מה שגוי באדום", Check, false, "F4");
         side.Btn("הצג פתרון", ShowSolution, false, "F5");
-        // Restarts with the same givens and solution. Load copies Given, so passing it back is
-        // fine.
-        side.Btn("התחל את הלוח מחדש", () => { board.Load(board.Given, board.Sol); done = false; Ui.Status("הלוח נוקה, אותם מספרים נתונים. בהצלחה!"); }, false, null);
+        // Restarts with the same givens and solution, and the clock from zero. Load copies Given,
+        // so passing it back is fine.
+        side.Btn("התחל את הלוח מחדש", () => { board.Load(board.Given, board.Sol); done = false; started = DateTime.Now; Ui.Status("הלוח נוקה, אותם מספרים נתונים. בהצלחה!"); }, false, null);
 
         side.Head("סודוקו מעיתון או מחוברת");
         side.Note("מנקים את הלוח, מקלידים את המספרים הנתונים, ולוחצים \"פתור\". אפשר גם לבקש רמזים.", 0);
