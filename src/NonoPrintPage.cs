@@ -113,7 +113,10 @@ internal class NonoPrintPage : Page
     {
         var t = new Panel { Size = new Size(160, 196), Margin = new Padding(8), BackColor = Color.White, Tag = p };
         t.Paint += (s, e) => { using (var pen = new Pen(Brand.Line)) e.Graphics.DrawRectangle(pen, 0, 0, t.Width - 1, t.Height - 1); };
-        var pic = new PictureBox { Image = NonoUi.Thumb(p.Grid, 140), SizeMode = PictureBoxSizeMode.Zoom, Bounds = new Rectangle(10, 10, 140, 140) };
+        var thumb = NonoUi.Thumb(p.Grid, 140);
+        var pic = new PictureBox { Image = thumb, SizeMode = PictureBoxSizeMode.Zoom, Bounds = new Rectangle(10, 10, 140, 140) };
+        // The thumbnail goes with its tile.
+        pic.Disposed += (s, e) => thumb.Dispose();
         t.Controls.Add(pic);
         if (check)
         {

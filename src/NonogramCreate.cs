@@ -300,6 +300,7 @@ internal class NonoCreatePage : Page
             Title = "קובצי ציורים: שורה 'שם|מאגר' ואחריה שורות של # ו-." };
         if (d.ShowDialog() != DialogResult.OK) return;
         int n = 0;
+        var failed = new List<string>();
         foreach (var f in d.FileNames)
         {
             try
@@ -310,11 +311,12 @@ internal class NonoCreatePage : Page
                     n++;
                 }
             }
-            catch { }
+            catch (Exception ex) { failed.Add(Path.GetFileName(f) + " (" + ex.Message + ")"); }
         }
         FillCats(cat.Text);
-        Ui.Status(n > 0 ? "יובאו " + n + " ציורים למאגרים."
-            : "לא נמצאו ציורים בקבצים. בכל ציור: שורה 'שם|מאגר' ואחריה שורות של # ו-.");
+        Ui.Status((n > 0 ? "יובאו " + n + " ציורים למאגרים."
+            : "לא נמצאו ציורים בקבצים. בכל ציור: שורה 'שם|מאגר' ואחריה שורות של # ו-.")
+            + (failed.Count > 0 ? " לא הצלחתי לקרוא: " + string.Join(", ", failed) + "." : ""));
     }
 
     // הציור הנוכחי כפרט להדפסה
