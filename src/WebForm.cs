@@ -33,8 +33,8 @@ internal class WebForm : Form
 		{
 			if (Brand.Logo != null)
 				using (var small = new System.Drawing.Bitmap(Brand.Logo, 64, 34))
+				using (var bmp = new System.Drawing.Bitmap(64, 64))
 				{
-					var bmp = new System.Drawing.Bitmap(64, 64);
 					using (var g = System.Drawing.Graphics.FromImage(bmp))
 					{
 						g.Clear(System.Drawing.Color.Transparent);
@@ -42,12 +42,16 @@ internal class WebForm : Form
 						// the top.
 						g.DrawImage(small, 0, 15);
 					}
-					Icon = System.Drawing.Icon.FromHandle(bmp.GetHicon());
+					// The form keeps a copy that owns its handle, so the one made here is freed.
+					IntPtr h = bmp.GetHicon();
+					Icon = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(h).Clone();
+					DestroyIcon(h);
 				}
 		}
 		catch { }
 		Controls.Add(web);
 	}
+	[DllImport("user32.dll")] static extern bool DestroyIcon(IntPtr h);
 	static string DataDir { get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PelmeRel", "Games"); } }
 	public async Task<bool> Init()
 	{
