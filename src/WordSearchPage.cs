@@ -22,6 +22,8 @@ internal class WordSearchPage : Page
     private readonly Label report, info;
     private readonly DoubleBufferedPanel preview;
     private WordSearchEngine.Result cur;
+    /// <summary>True when the last build made no board, so cur is from earlier words.</summary>
+    private bool stale;
     private string loaded;
     /// <summary>
     /// While true, Later ignores changes, so filling the fields in code does not schedule a rebuild
@@ -248,13 +250,15 @@ internal class WordSearchPage : Page
         if (sel.Count == 0) { Ui.Status("לא נבחרה תפזורת למחיקה."); return; }
         if (!Ui.Ask(sel.Count == 1 ? "למחוק את התפזורת \"" + sel[0] + "\"?" : "למחוק " + sel.Count + " תפזורות?")) return;
 
+        var failed = new List<string>();
         foreach (string n in sel)
-            try { File.Delete(Path.Combine(WordList.Folder, n + ".txt")); } catch { }
+            try { File.Delete(Path.Combine(WordList.Folder, n + ".txt")); } catch (Exception ex) { failed.Add(n + " (" + ex.Message + ")"); }
 
         Reload(null);
-        // The open puzzle may be among the deleted ones, so the editor starts over empty.
-        NewList();
-        Ui.Status("נמחק.");
+        // The open puzzle may be among the deleted ones, so the editor starts over empty, unless
+        // nothing was deleted.
+        if (failed.Count < sel.Count) NewList();
+        Ui.Status(failed.Count == 0 ? "נמחק." : "לא הצלחתי למחוק: " + string.Join(", ", failed) + ".");
     }
 
     // Cells per side, 0 lets the engine pick the board size itself.
@@ -280,15 +284,16 @@ internal class WordSearchPage : Page
         // When no grid could be made, the report updates but the earlier board stays in the
         // preview.
         if (r.Grid != null) cur = r;
+        stale = r.Grid == null;
         preview.Invalidate();
     }
 
     private void Export()
     {
-        // This builds only when nothing is previewed yet, so the first printed puzzle is the one
-        // on screen.
-        if (cur == null) Build();
-        if (cur == null) { Ui.Status("אין מילים."); return; }
+        // This builds only when nothing is previewed yet or a build still waits for the pause in
+        // typing, so the first printed puzzle is the one on screen, from the current words.
+        if (cur == null || debounce.Enabled) { debounce.Stop(); Build(); }
+        if (cur == null || stale) { Ui.Status(cur == null ? "אין מילים." : "מהמילים האלה לא נבנה לוח, ולכן אין מה להדפיס."); return; }
 
         int n = (int)copies.Value, pp = Side.PerPageValue(perPage);
         string base_ = title.Text.Trim().Length > 0 ? title.Text.Trim() : "תפזורת";
@@ -366,8 +371,9 @@ internal class WordSearchPage : Page
         g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
         if (cur == null)
         {
-            TextRenderer.DrawText(g, "כאן תופיע התפזורת", new Font("Segoe UI", 14), preview.ClientRectangle,
-                                  Brand.Muted, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+            using (var f = new Font("Segoe UI", 14))
+                TextRenderer.DrawText(g, "כאן תופיע התפזורת", f, preview.ClientRectangle,
+                                      Brand.Muted, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
             return;
         }
 
