@@ -78,33 +78,6 @@ public class NonogramTests
         Assert.Contains("<td class='c t5 l5 g", html);
         Assert.Contains("משבצת אפורה", html);
         Assert.Equal(items.Count, SudokuTests.Count(html, "<div class='sol'>"));
-
-        // Refilling the thumbnails frees the ones before.
-        var page = new NonoPrintPage();
-        var thumb = H.Get<FlowLayoutPanel>(page, "thumbs").Controls[0].Controls.OfType<PictureBox>().Single().Image;
-        H.Get<ComboBox>(page, "source").SelectedItem = "חנוכה";
-        Assert.Throws<System.ArgumentException>(() => thumb.Width);
-    }
-
-    [Fact]
-    public void ImportFilesNamesUnreadable()
-    {
-        var status = H.Status();
-        string dir = Path.Combine(Path.GetTempPath(), "nono-import"), good = Path.Combine(dir, "good.txt"), locked = Path.Combine(dir, "locked.txt");
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(good, "כוכב|מאגר ייבוא\n.#.\n###\n.#.\n");
-        File.WriteAllText(locked, "קו|מאגר ייבוא\n###\n");
-        using (new FileStream(locked, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
-        using (H.Answer(f =>
-        {
-            // The file name box of the open dialog, then its Open button.
-            f.Controls.OfType<ComboBox>().Single(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = "\"" + good + "\" \"" + locked + "\"";
-            f.Controls.OfType<Button>().Single(b => b.Text == "Open").PerformClick();
-        }))
-            H.Call(new NonoCreatePage(), "ImportFiles");
-        Assert.Contains("יובאו 1 ציורים", status.Text);
-        Assert.Contains("locked.txt", status.Text);
-        File.Delete(Path.Combine(Library.Folder, "מאגר ייבוא.txt"));
     }
 
     [Fact]

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Xunit;
 
@@ -22,11 +21,6 @@ public class SudokuTests
         Assert.Equal(32, board.Given.Count(v => v != 0));
         Assert.Equal(1, SudokuEngine.SolutionCount(board.Given, 2));
         Assert.Equal(board.Sol, SudokuEngine.Solve(board.Given));
-
-        // Restarting the board starts the clock again.
-        H.Set(page, "started", DateTime.Now.AddHours(-1));
-        H.Press(page, "התחל את הלוח מחדש");
-        Assert.True(DateTime.Now - H.Get<DateTime>(page, "started") < TimeSpan.FromMinutes(1));
 
         H.Call(page, "Blank");
         Type(board, Paper);

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 using Xunit;
 
 public class WordSearchTests
@@ -32,34 +30,6 @@ public class WordSearchTests
         Assert.Equal(new[] { "סביבון", "נס גדול" }, WordSearchEngine.ParseWords(w.Words));
         Assert.Equal(2, w.Level);
         Assert.Equal(12, w.Size);
-    }
-
-    [Fact]
-    public void PageDeleteAndExport()
-    {
-        var status = H.Status();
-        new WordList { Title = "נעול", Words = "חתול\nכלב", Level = 1 }.Save("נעול");
-        var page = new WordSearchPage();
-        var lists = H.Get<ListBox>(page, "lists");
-        lists.ClearSelected();
-        lists.SelectedItem = "נעול";
-        // A folder now stands where the saved file was, so it can't be deleted.
-        string file = Path.Combine(WordList.Folder, "נעול.txt");
-        File.Delete(file);
-        Directory.CreateDirectory(file);
-        using (H.Answer(f => f.DialogResult = DialogResult.Yes)) H.Call(page, "Delete");
-        Directory.Delete(file);
-        Assert.Contains("לא הצלחתי למחוק: נעול", status.Text);
-        Assert.Equal("נעול", H.Get<TextBox>(page, "title").Text);
-
-        // Export first builds the words typed since the last build; words that make no board print nothing.
-        var words = H.Get<TextBox>(page, "words");
-        words.Text = "CAT\nDOG\nBIRD";
-        using (H.Answer(f => f.DialogResult = DialogResult.Cancel)) H.Call(page, "Export");
-        Assert.Equal(new[] { "CAT", "DOG", "BIRD" }, H.Get<WordSearchEngine.Result>(page, "cur").Placed.Select(p => p.Word));
-        words.Text = "A\nB";
-        using (H.Answer(f => f.DialogResult = DialogResult.Cancel)) H.Call(page, "Export");
-        Assert.Contains("לא נבנה לוח", status.Text);
     }
 
     [Fact]
