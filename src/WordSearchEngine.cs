@@ -40,9 +40,8 @@ internal static class WordSearchEngine
     /// </summary>
     static (int, int)[] Dirs(int level)
     {
-        var all = All8;
-        return (level == 0 ? all.Take(2) :
-                level == 1 ? all.Take(4) : all).ToArray();
+        return (level == 0 ? All8.Take(2) :
+                level == 1 ? All8.Take(4) : All8).ToArray();
     }
 
     /// <summary>ניקוי: להסיר ניקוד וטעמים כדי שמילה עם ניקוד
@@ -143,17 +142,17 @@ internal static class WordSearchEngine
         }
 
         // אזהרה: מילה אחת בתוך מילה אחרת
-        foreach (var wf in clean)
-            foreach (var w2 in clean)
-                if (wf.c != w2.c)
+        foreach (var part in clean)
+            foreach (var whole in clean)
+                if (part.c != whole.c)
                 {
                     // A word inside several others gets one note for each word that contains it.
-                    if (w2.c.Contains(wf.c) ||
-                        (level == 2 && Rev(w2.c).Contains(wf.c)))
-                        result.Notes.Add("\"" + wf.disp + "\" נמצאת בתוך \"" +
-                            w2.disp +
+                    if (whole.c.Contains(part.c) ||
+                        (level == 2 && Rev(whole.c).Contains(part.c)))
+                        result.Notes.Add("\"" + part.disp + "\" נמצאת בתוך \"" +
+                            whole.disp +
                             "\". בלוח היא מופיעה פעם אחת לבד, ועוד פעם בתוך \"" +
-                            w2.disp + "\".");
+                            whole.disp + "\".");
                 }
 
         bool auto = size <= 0;
@@ -183,9 +182,8 @@ internal static class WordSearchEngine
             var notPlaced = new List<string>();
             foreach (var wd in order)
             {
-                var w = wd.c;
                 // The first word has nothing to cross, so it takes the first valid spot.
-                var pl = Place(g, w, dirs, rnd, placed.Count > 0);
+                var pl = Place(g, wd.c, dirs, rnd, placed.Count > 0);
                 if (pl == null) notPlaced.Add(wd.disp);
                 else
                 {
@@ -201,11 +199,10 @@ internal static class WordSearchEngine
             if (Fill(g, placed, rnd))
             {
                 result.Grid = g;
-                result.Placed = placed;
                 result.NotPlaced = notPlaced;
                 result.Size = size;
                 // Placed follows the word list order, not the longest-first placement order.
-                result.Placed = clean.Select(xx => placed.FirstOrDefault(p => p.Word == xx.c))
+                result.Placed = clean.Select(x => placed.FirstOrDefault(p => p.Word == x.c))
                                      .Where(p => p != null).ToList();
                 return result;
             }
