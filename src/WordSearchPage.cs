@@ -56,16 +56,16 @@ internal class WordSearchPage : Page
             Padding = new Padding(16, 0, 0, 0),
             RightToLeft = RightToLeft.Yes
         };
-        var l1 = new Label { Text = "כותרת התפזורת:", Dock = DockStyle.Top, Height = 24, TextAlign = ContentAlignment.BottomLeft };
+        var titleLabel = new Label { Text = "כותרת התפזורת:", Dock = DockStyle.Top, Height = 24, TextAlign = ContentAlignment.BottomLeft };
         title = new TextBox { Dock = DockStyle.Top, Font = new Font("Segoe UI", 13, FontStyle.Bold) };
-        var l2 = new Label { Text = "המילים — כל מילה בשורה:", Dock = DockStyle.Top, Height = 32, TextAlign = ContentAlignment.BottomLeft };
+        var wordsLabel = new Label { Text = "המילים — כל מילה בשורה:", Dock = DockStyle.Top, Height = 32, TextAlign = ContentAlignment.BottomLeft };
         words = new TextBox { Dock = DockStyle.Fill, Multiline = true, ScrollBars = ScrollBars.Vertical, AcceptsReturn = true, Font = new Font("Segoe UI", 12.5f) };
         report = new Label { Dock = DockStyle.Bottom, Height = 110, ForeColor = Brand.BlueDark, TextAlign = ContentAlignment.TopLeft, Padding = new Padding(0, 8, 0, 0) };
         right.Controls.Add(words);
         right.Controls.Add(report);
-        right.Controls.Add(l2);
+        right.Controls.Add(wordsLabel);
         right.Controls.Add(title);
-        right.Controls.Add(l1);
+        right.Controls.Add(titleLabel);
 
         preview = new DoubleBufferedPanel { Dock = DockStyle.Fill, BackColor = Color.White, RightToLeft = RightToLeft.No };
         preview.Paint += PaintPreview;
@@ -296,10 +296,10 @@ internal class WordSearchPage : Page
         if (cur == null || stale) { Ui.Status(cur == null ? "אין מילים." : "מהמילים האלה לא נבנה לוח, ולכן אין מה להדפיס."); return; }
 
         int n = (int)copies.Value, pp = Side.PerPageValue(perPage);
-        string base_ = title.Text.Trim().Length > 0 ? title.Text.Trim() : "תפזורת";
+        string name = title.Text.Trim().Length > 0 ? title.Text.Trim() : "תפזורת";
         var items = new List<WordSearchEngine.Result>();
 
-        string path = Brand.Export(base_, () =>
+        string path = Brand.Export(name, () =>
             {
                 items.Add(cur);
                 // A few more arrangements of the same words, differently shifted each time.
@@ -316,7 +316,7 @@ internal class WordSearchPage : Page
                     // status reports items.Count.
                     if (r.Grid != null) items.Add(r);
                 }
-                return WordSearchPrint.Html(items, base_, withSol.Checked, true, null, pp);
+                return WordSearchPrint.Html(items, name, withSol.Checked, true, null, pp);
             });
 
         Ui.Status(path == null ? "בוטל." : items.Count + " תפזורות. " + path);

@@ -51,13 +51,13 @@ internal static class WordSearchPrint
             int n = it.Size, wc = it.Placed.Count;
 
             // This rounds up. For example, 9 words give 3 rows.
-            int cnt = showList ? (wc + 3) / 4 : 0;    // rows of four words
+            int listRows = showList ? (wc + 3) / 4 : 0;    // rows of four words
 
             // Board height is 237 mm minus the list (10 + 7.6 mm per row) minus 8. For example, 3
             // rows leave 196.2 mm.
-            double typeh = 237 - (showList ? 10 + cnt * 7.6 : 0) - 8;
+            double availH = 237 - (showList ? 10 + listRows * 7.6 : 0) - 8;
             // With n=15 and 196.2 mm, this gives min(13, 12, 13.08) = 12 mm per cell.
-            double cs = Math.Min(13, Math.Min(180.0 / n, typeh / n));
+            double cs = Math.Min(13, Math.Min(180.0 / n, availH / n));
 
             sb.Append(Brand.PageStart("תפזורת", total > 1 ? "דף " + (k + 1) + " מתוך " + total : wc + " מילים"));
             // A per-puzzle title is used only when titles reaches this index. Otherwise the shared
@@ -118,32 +118,32 @@ internal static class WordSearchPrint
         int n = it.Size, wc = it.Placed.Count;
 
         // The list takes as many columns as its words need at the height of the half.
-        double typeh = 109.35;
+        double availH = 109.35;
 
-        int rows = 0;
+        int cols = 0;
         double colW = 0;
         if (showList && wc > 0)
         {
             // 109.35 / 6.8 fits 16 words per column.
-            int fit = Math.Max(1, (int)(typeh / RowH));
-            // Despite its name, rows counts list columns, used as the grid column count below. For
-            // example, 20 words at 16 per column give 2.
-            rows = Math.Max(1, (wc + fit - 1) / fit);
+            int fit = Math.Max(1, (int)(availH / RowH));
+            // The list's column count, used as the grid column count below. For example, 20 words
+            // at 16 per column give 2.
+            cols = Math.Max(1, (wc + fit - 1) / fit);
             double longest = it.Placed.Max(p => p.Shown.Length) * 2 + 8;
             // Each column is twice the longest word plus 8 mm, kept within 28..60, with 3 mm
             // between columns. For example, two 28 mm columns give 59 mm.
-            colW = Math.Max(28, Math.Min(60, longest)) * rows + 3 * (rows - 1);
+            colW = Math.Max(28, Math.Min(60, longest)) * cols + 3 * (cols - 1);
         }
 
         // The board gets what remains of 182 mm after the list and a 4 mm gap.
-        double availw = 182 - (colW > 0 ? colW + 4 : 0);
-        double cs = Math.Min(13, Math.Min(availw / n, typeh / n));
+        double availW = 182 - (colW > 0 ? colW + 4 : 0);
+        double cs = Math.Min(13, Math.Min(availW / n, availH / n));
         var h = new StringBuilder("<div class='half'>");
         h.Append("<div class='cap'>" + Esc(cap) + "</div><div class='row'><div>")
           .Append(Svg(it, cs, false)).Append("</div>");
         if (colW > 0)
         {
-            h.Append("<div class='words' style='width:" + Brand.F(colW) + "mm;grid-template-columns:repeat(" + rows + ",1fr)'>");
+            h.Append("<div class='words' style='width:" + Brand.F(colW) + "mm;grid-template-columns:repeat(" + cols + ",1fr)'>");
             foreach (WordSearchEngine.Placed p in it.Placed) h.Append("<div>").Append(Esc(p.Shown)).Append("</div>");
             h.Append("</div>");
         }
