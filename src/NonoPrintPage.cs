@@ -217,10 +217,9 @@ internal class NonoPrintPage : Page
                     {
                         Ui.Status("מכין את \"" + p.Name + "\"...");
                         Application.DoEvents();
-                        int[,] g; int n;
                         // Givens are worked out once per picture, and every copy of that picture
                         // shares the same array.
-                        g = NonoEngine.Givens(p.Grid, out n);
+                        int[,] g = NonoEngine.Givens(p.Grid, out _);
                         for (int i = 0; i < copies; i++)
                             items.Add(new NonogramPrint.Item { Grid = p.Grid, Name = p.Name, Givens = g });
                     }

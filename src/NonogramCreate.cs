@@ -50,7 +50,7 @@ internal class NonoCreatePage : Page
         canvas = new DoubleBufferedPanel { BackColor = Color.White, RightToLeft = RightToLeft.No };
         canvas.Paint += PaintCanvas;
         canvas.MouseDown += Down;
-        canvas.MouseMove += Move2;
+        canvas.MouseMove += Drag;
         // During a drag Set only repaints. The logic check runs once, when the button is released,
         // and only if a stroke was in progress.
         canvas.MouseUp += delegate { if (paint >= 0) { paint = -1; Analyze(false); } };
@@ -61,7 +61,7 @@ internal class NonoCreatePage : Page
         s.Head("הלוח");
         wBox = s.Num("רוחב (משבצות):", 5, 30, 15);
         hBox = s.Num("גובה (משבצות):", 5, 30, 15);
-        s.Pair("לוח ריק", delegate { grid = new bool[(int)hBox.Value, (int)wBox.Value]; Analyze(false); }, "שנה גודל", Resize2);
+        s.Pair("לוח ריק", delegate { grid = new bool[(int)hBox.Value, (int)wBox.Value]; Analyze(false); }, "שנה גודל", ResizeBoard);
         s.Pair("הפוך שחור ולבן", delegate
         {
             for (int r = 0; r < H; r++) for (int c = 0; c < W; c++) grid[r, c] = !grid[r, c];
@@ -105,7 +105,7 @@ internal class NonoCreatePage : Page
     int H { get { return grid.GetLength(0); } }
     int W { get { return grid.GetLength(1); } }
 
-    void Resize2()
+    void ResizeBoard()
     {
         int h = (int)hBox.Value, w = (int)wBox.Value;
         var g = new bool[h, w];
@@ -136,7 +136,7 @@ internal class NonoCreatePage : Page
         using (var dark = new SolidBrush(Brand.Ink))
         using (var orange = new SolidBrush(Color.FromArgb(255, 214, 190)))
         using (var blue = new Pen(Brand.Blue, 3))
-        using (var bb = new SolidBrush(Brand.Blue))
+        using (var dot = new SolidBrush(Brand.Blue))
         using (var line = new Pen(Color.FromArgb(198, 206, 218)))
         {
             for (int r = 0; r < H; r++)
@@ -156,7 +156,7 @@ internal class NonoCreatePage : Page
                             // The dot is never smaller than 4 pixels, so it stays visible on small
                             // cells.
                             int d = Math.Max(4, cs / 4);
-                            g.FillEllipse(bb, cell.X + (cs - d) / 2, cell.Y + (cs - d) / 2, d, d);
+                            g.FillEllipse(dot, cell.X + (cs - d) / 2, cell.Y + (cs - d) / 2, d, d);
                         }
                     }
                 }
@@ -192,7 +192,7 @@ internal class NonoCreatePage : Page
         Set(r, c);
     }
 
-    void Move2(object s, MouseEventArgs e)
+    void Drag(object s, MouseEventArgs e)
     {
         int r, c;
         if (paint >= 0 && e.Button != MouseButtons.None && Hit(e.Location, out r, out c)) Set(r, c);
@@ -327,13 +327,12 @@ internal class NonoCreatePage : Page
         // Each book item gets its own copy, so later drawing does not change pictures already
         // added.
         var g = (bool[,])grid.Clone();
-        int r; NonoEngine.Stuck(g, out r);
+        NonoEngine.Stuck(g, out int stuckCells);
         int[,] gv = null;
-        if (r > 0)
+        if (stuckCells > 0)
         {
             if (!useReveal.Checked) { err = "לציור הזה אין פתרון אחד בהיגיון. סמנו \"לחשוף בדף את המשבצות המוצעות\" או תקנו את הציור."; return null; }
-            int n;
-            gv = NonoEngine.Givens(g, out n);
+            gv = NonoEngine.Givens(g, out _);
         }
         // Givens stays null when logic alone solves the picture, and the print then shows no
         // givens note.
@@ -403,10 +402,10 @@ internal class NonoCreatePage : Page
             if (f.ShowDialog(this) != DialogResult.OK || list.SelectedIndex < 0) return;
             // The list was filled from the same collection in the same order, so the selected
             // index maps straight back to it.
-            Picture p2 = all[list.SelectedIndex];
-            grid = (bool[,])p2.Grid.Clone();
-            name.Text = p2.Name;
-            cat.Text = p2.Category;
+            Picture chosen = all[list.SelectedIndex];
+            grid = (bool[,])chosen.Grid.Clone();
+            name.Text = chosen.Name;
+            cat.Text = chosen.Category;
             wBox.Value = Math.Max(5, Math.Min(30, W));
             hBox.Value = Math.Max(5, Math.Min(30, H));
             Analyze(false);
