@@ -81,7 +81,7 @@ internal class Board : Panel {
                     var rc = new Rectangle(left + c * cell, top + r * cell, cell, cell);
                     if (r % 2 == 0 && user[r, c] == 0) g.FillRectangle(blue50, rc);
                     if (user[r, c] == 1)
-                        g.FillRectangle(bad != null && bad[r, c] ? Brushes.DarkRed : (Locked(r, c) ? (Brush)blue : dark), rc);
+                        g.FillRectangle(bad != null && bad[r, c] ? Brushes.DarkRed : (Locked(r, c) ? blue : dark), rc);
                     if (user[r, c] == 2) {
                         if (Locked(r, c)) {
                             int m = Math.Max(3, cell / 5);

@@ -13,7 +13,7 @@ internal class ImportForm : Form {
     TextBox name;
     TextBox cat;
     PictureBox orig;
-    Panel prev;
+    Panel preview;
     Label info;
     public Picture Result;
 
@@ -30,12 +30,12 @@ internal class ImportForm : Form {
         orig = new PictureBox { Location = new Point(20, 40), Size = new Size(260, 260), SizeMode = PictureBoxSizeMode.Zoom, Image = src, BorderStyle = BorderStyle.FixedSingle };
         // The preview stays left-to-right so cell columns follow e.X in the same direction as the
         // image.
-        prev = new DoubleBufferedPanel { Location = new Point(300, 40), Size = new Size(380, 540), BackColor = Color.White, RightToLeft = RightToLeft.No };
-        prev.Paint += PaintPrev;
-        prev.MouseDown += ClickPrev;
+        preview = new DoubleBufferedPanel { Location = new Point(300, 40), Size = new Size(380, 540), BackColor = Color.White, RightToLeft = RightToLeft.No };
+        preview.Paint += PaintPreview;
+        preview.MouseDown += ClickPreview;
         Controls.Add(new Label { Text = "התמונה המקורית", Location = new Point(20, 12), AutoSize = true });
         Controls.Add(new Label { Text = "כך זה ייראה במשבצות (לחיצה הופכת משבצת)", Location = new Point(300, 12), AutoSize = true });
-        Controls.Add(orig); Controls.Add(prev);
+        Controls.Add(orig); Controls.Add(preview);
 
         int X = 700, Y = 40, W = 180;
         Controls.Add(new Label { Text = "רוחב במשבצות:", Location = new Point(X, Y), AutoSize = true }); Y += 24;
@@ -88,7 +88,7 @@ internal class ImportForm : Form {
         // are lost.
         grid = Library.FromImage(src, (int)width.Value, thr.Value, inv.Checked, 30);
         UpdateInfo();
-        prev.Invalidate();
+        preview.Invalidate();
     }
 
     void UpdateInfo() {
@@ -104,9 +104,9 @@ internal class ImportForm : Form {
     /// This is the largest square cell that fits the grid into the preview with a 4-pixel margin,
     /// but never below 4 pixels. Example: 30 columns give (380 - 4) / 30 = 12.
     /// </summary>
-    int Cell { get { return Math.Max(4, Math.Min((prev.Width - 4) / grid.GetLength(1), (prev.Height - 4) / grid.GetLength(0))); } }
+    int Cell { get { return Math.Max(4, Math.Min((preview.Width - 4) / grid.GetLength(1), (preview.Height - 4) / grid.GetLength(0))); } }
 
-    void PaintPrev(object s, PaintEventArgs e) {
+    void PaintPreview(object s, PaintEventArgs e) {
         int cs = Cell, h = grid.GetLength(0), w = grid.GetLength(1);
         for (int r = 0; r < h; r++)
             for (int c = 0; c < w; c++) {
@@ -116,11 +116,11 @@ internal class ImportForm : Form {
             }
     }
 
-    void ClickPrev(object s, MouseEventArgs e) {
+    void ClickPreview(object s, MouseEventArgs e) {
         int cs = Cell, c = e.X / cs, r = e.Y / cs;
         // Clicks inside the panel but beyond the drawn grid are ignored.
         if (r >= grid.GetLength(0) || c >= grid.GetLength(1)) return;
         grid[r, c] = !grid[r, c];
-        UpdateInfo(); prev.Invalidate();
+        UpdateInfo(); preview.Invalidate();
     }
 }

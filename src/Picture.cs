@@ -74,7 +74,6 @@ internal class Picture {
             // שורת משבצות: רק #, ., '1' או '0'. על שאר השורות מדלגים
             if (s.All(ch => ch == '#' || ch == '.' || ch == '1' || ch == '0')) {
                 rows.Add(s.Replace('1', '#').Replace('0', '.'));
-                continue;
             }
         }
         flush();
