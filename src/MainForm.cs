@@ -46,8 +46,7 @@ internal class MainForm : Form
                 Bounds = new Rectangle(8, y, 214, 36), Cursor = Cursors.Hand, UseVisualStyleBackColor = false };
             b.FlatAppearance.BorderSize = 0;
             b.FlatAppearance.MouseOverBackColor = Brand.BlueDark;
-            string key2 = k;
-            b.Click += (s, e) => Go(key2);
+            b.Click += (s, e) => Go(k);
             entries[k] = b;
             bar.Controls.Add(b);
             y += 38;

@@ -15,7 +15,6 @@ internal class WebForm : Form
 {
 	const string Host = "https://games.pelmerel.local/";
 	internal const string SiteGames = "https://games-site.example/games/online/";
-	bool ready;
 
 	readonly Microsoft.Web.WebView2.WinForms.WebView2 web = new Microsoft.Web.WebView2.WinForms.WebView2 { Dock = DockStyle.Fill };
 	public WebForm()
@@ -112,10 +111,8 @@ internal class WebForm : Form
 
 			// A message that fails to parse or run is dropped so the handler keeps working.
 			cw.WebMessageReceived += (s, e) => { try { OnMessage(e.WebMessageAsJson); } catch { } };
-			cw.DocumentTitleChanged += (s, e) => { };
 
 			cw.Navigate(Host + "games/online/index.html");
-			ready = true;
 			return true;
 		}
 		catch
@@ -174,9 +171,9 @@ internal class WebForm : Form
 				{
 					// Characters not allowed in a file name become '_', so "a/b" is saved as
 					// "a_b.txt"; empty names and names starting with a dot are refused.
-					string clean = new string(n.Select(ch => Array.IndexOf(System.IO.Path.GetInvalidFileNameChars(), ch) >= 0 ? '_' : ch).ToArray()).Trim();
+					string clean = new string(n.Select(ch => Array.IndexOf(Path.GetInvalidFileNameChars(), ch) >= 0 ? '_' : ch).ToArray()).Trim();
 					if (clean.Length == 0 || clean.StartsWith(".")) throw new Exception("name");
-					return System.IO.Path.Combine(dir, clean + ".txt");
+					return Path.Combine(dir, clean + ".txt");
 				};
 				// Any kind other than pics or words ends with ok false.
 				if (dir == null) throw new Exception("kind");
