@@ -66,13 +66,13 @@ internal class Board : Panel {
                 g.DrawString(s, font, Brushes.Black, left - sz.Width - 4, top + r * cell + (cell - sz.Height) / 2);
             }
             for (int c = 0; c < W; c++) {
-                var al = cols[c].DefaultIfEmpty(0).ToList();
-                for (int i = 0; i < al.Count; i++) {
-                    string s = al[i].ToString();
+                var clue = cols[c].DefaultIfEmpty(0).ToList();
+                for (int i = 0; i < clue.Count; i++) {
+                    string s = clue[i].ToString();
                     var sz = g.MeasureString(s, font);
                     // Column clues stack upward, and the last number sits 0.7 of a cell above the
                     // grid.
-                    g.DrawString(s, font, Brushes.Black, left + c * cell + (cell - sz.Width) / 2, top - (al.Count - i) * cell * 0.7f);
+                    g.DrawString(s, font, Brushes.Black, left + c * cell + (cell - sz.Width) / 2, top - (clue.Count - i) * cell * 0.7f);
                 }
             }
             // משבצות: כחול לגלויות, אדום לטעויות, ושורות זוגיות ריקות בגוון בהיר
