@@ -54,17 +54,7 @@ internal class NonoPlayPage : Page
     /// </summary>
     public override void Activated() { lib = Library.All(); NonoUi.FillSources(source, lib); board.Focus(); }
 
-    public override bool Key(Keys k)
-    {
-        switch (k)
-        {
-            case Keys.F2: NewGame(); return true;
-            case Keys.F3: Hint(); return true;
-            case Keys.F4: Check(); return true;
-            case Keys.F5: ShowSolution(); return true;
-        }
-        return false;
-    }
+    public override bool Key(Keys k) { return PlayKey(k, NewGame, Hint, Check, ShowSolution); }
 
     void FillPictures()
     {

@@ -24,6 +24,19 @@ internal class Page : Panel
     /// <summary>An F-key pressed while the page is shown; true when the page used it.</summary>
     public virtual bool Key(Keys k) { return false; }
 
+    /// <summary>The play pages' keys: F2 new board, F3 hint, F4 check, F5 solution.</summary>
+    protected static bool PlayKey(Keys k, Action newGame, Action hint, Action check, Action solution)
+    {
+        switch (k)
+        {
+            case Keys.F2: newGame(); return true;
+            case Keys.F3: hint(); return true;
+            case Keys.F4: check(); return true;
+            case Keys.F5: solution(); return true;
+        }
+        return false;
+    }
+
     /// <summary>
     /// The settings column on the right, main filling the rest, and note above main. Controls
     /// added last dock first, so the column takes the whole height.

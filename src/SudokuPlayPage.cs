@@ -83,17 +83,7 @@ class SudokuPlayPage : Page
 
     public override void Activated() { board.Focus(); }
 
-    public override bool Key(Keys k)
-    {
-        switch (k)
-        {
-            case Keys.F2: NewGame(); return true;
-            case Keys.F3: Hint(); return true;
-            case Keys.F4: Check(); return true;
-            case Keys.F5: ShowSolution(); return true;
-        }
-        return false;
-    }
+    public override bool Key(Keys k) { return PlayKey(k, NewGame, Hint, Check, ShowSolution); }
 
     void NewGame()
     {
