@@ -127,7 +127,7 @@ internal class NonoPlayPage : Page
         for (int r = 0; r < h; r++)
             for (int c = 0; c < w; c++)
             {
-                if ((user[r, c] == 1 && !sol[r, c]) || (user[r, c] == 2 && sol[r, c])) { bad[r, c] = true; wrong++; }
+                if (user[r, c] != 0 && !Correct(r, c)) { bad[r, c] = true; wrong++; }
                 else if (user[r, c] == 0 && sol[r, c]) left++;
             }
         Redraw(bad);
